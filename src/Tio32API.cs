@@ -112,6 +112,19 @@ public class Tio32API {
 	public const int ERR_ALREADY_OPENED = -100;
 	public const int ERR_NOT_OPENED = -105;
 
+	/// <summary>
+	/// Status codes of the DLL calls, tested by the script runtime. PAR1_ERROR and PAR2_ERROR
+	/// take negative values that no constant above uses.
+	/// </summary>
+	public enum status {
+		OK = OK_VAL,
+		CMD_ERROR = FAIL_VAL,
+		PAR1_ERROR = -2,
+		PAR2_ERROR = -3,
+		EXEC_ERROR = ERR_WRITE_FAIL,
+		E_NO_DEVICE = ERR_WRONG_DEV
+	};
+
 	public const int INFO_START = 1;
 	public const int INFO_NO_ADDR = 10;
 

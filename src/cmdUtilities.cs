@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Tio32API;
+using static Tio32API;
 
 
 public class cmdUtilities

@@ -1,4 +1,3 @@
-using TioAccess;
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;

@@ -1,5 +1,5 @@
 using System.Windows.Forms;
-using Tio32API;
+using static Tio32API;
 
 namespace TestTio32Dll_cs
 {
