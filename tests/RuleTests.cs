@@ -10,7 +10,7 @@ public class RuleTests
 {
     static CVariableData NewVars()
     {
-        return new CVariableData(new CLog(System.IO.Path.GetTempFileName(), 0));
+        return new CVariableData(new CLog("unwritten.log", Tio32API.LOGLEVL_ONLYSTARTSTOP));
     }
 
     static int Formula(string text, out CVariableData.VariableDataStruct result)

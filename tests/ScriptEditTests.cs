@@ -51,6 +51,7 @@ public class ScriptEditTests
             Assert.Equal(new[] { "1", "2", "2.1", "2.2", "3", "4" }, Ui.Column(form, 1));
             Assert.Equal(new[] { "", "", "1", "", "", "" }, Ui.Column(form, 4));
         }
+        File.Delete(file);
     }
 
     [Fact]

@@ -23,6 +23,7 @@ static class Ui
             string file = Path.GetTempFileName();
             File.WriteAllLines(file, scriptLines);
             form.loadScript(file);
+            File.Delete(file);
         }
         Application.DoEvents();
         return form;
