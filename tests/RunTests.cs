@@ -11,8 +11,8 @@ public class RunTests
     static Form1 Board(string address, params string[] script)
     {
         Form1 form = Ui.Start(script);
-        form.simulationToolStripMenuItem.Checked = false;
-        form.addressToolStripTextBox.Text = address;
+        form.simulationCheckBox.Checked = false;
+        form.addressTextBox.Text = address;
         return form;
     }
 
@@ -65,10 +65,16 @@ public class RunTests
         using (Form1 form = Ui.Start("1;;PAUSE 500;;;", "2;;# b;;;"))
         using (Timer stop = new Timer { Interval = 100 })
         {
-            stop.Tick += (sender, e) => form.stopToolStripMenuItem.PerformClick();
+            bool editableWhileRunning = true;
+            stop.Tick += (sender, e) =>
+            {
+                editableWhileRunning = !form.gridScript.ReadOnly || form.runToolStripMenuItem.Enabled;
+                form.stopToolStripMenuItem.PerformClick();
+            };
             stop.Start();
             Ui.Click(form.runToolStripMenuItem);
             Assert.Equal(new[] { "pass", "" }, Ui.Column(form, 7));
+            Assert.False(editableWhileRunning);
         }
     }
 

@@ -38,14 +38,16 @@ namespace WindowsApplication1
             this.runToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.stopToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.variablesToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.simulationToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.addressToolStripLabel = new System.Windows.Forms.ToolStripLabel();
-            this.addressToolStripTextBox = new System.Windows.Forms.ToolStripTextBox();
+            this.runPanel = new System.Windows.Forms.Panel();
+            this.simulationCheckBox = new System.Windows.Forms.CheckBox();
+            this.addressLabel = new System.Windows.Forms.Label();
+            this.addressTextBox = new System.Windows.Forms.TextBox();
             this.gridScript = new SourceGrid.Grid();
             this.statusStrip1 = new System.Windows.Forms.StatusStrip();
             this.linesToolStripStatusLabel = new System.Windows.Forms.ToolStripStatusLabel();
             this.resultToolStripStatusLabel = new System.Windows.Forms.ToolStripStatusLabel();
             this.menuStrip1.SuspendLayout();
+            this.runPanel.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.gridScript)).BeginInit();
             this.statusStrip1.SuspendLayout();
             this.SuspendLayout();
@@ -57,14 +59,47 @@ namespace WindowsApplication1
             this.editToolStripMenuItem,
             this.runToolStripMenuItem,
             this.stopToolStripMenuItem,
-            this.variablesToolStripMenuItem,
-            this.simulationToolStripMenuItem,
-            this.addressToolStripLabel,
-            this.addressToolStripTextBox});
+            this.variablesToolStripMenuItem});
             this.menuStrip1.Location = new System.Drawing.Point(0, 0);
             this.menuStrip1.Name = "menuStrip1";
-            this.menuStrip1.Size = new System.Drawing.Size(784, 27);
+            this.menuStrip1.Size = new System.Drawing.Size(784, 24);
             this.menuStrip1.TabIndex = 0;
+            //
+            // runPanel
+            //
+            this.runPanel.Controls.Add(this.simulationCheckBox);
+            this.runPanel.Controls.Add(this.addressLabel);
+            this.runPanel.Controls.Add(this.addressTextBox);
+            this.runPanel.Dock = System.Windows.Forms.DockStyle.Top;
+            this.runPanel.Location = new System.Drawing.Point(0, 24);
+            this.runPanel.Name = "runPanel";
+            this.runPanel.Size = new System.Drawing.Size(784, 30);
+            this.runPanel.TabIndex = 3;
+            //
+            // simulationCheckBox
+            //
+            this.simulationCheckBox.AutoSize = true;
+            this.simulationCheckBox.Checked = true;
+            this.simulationCheckBox.CheckState = System.Windows.Forms.CheckState.Checked;
+            this.simulationCheckBox.Location = new System.Drawing.Point(8, 5);
+            this.simulationCheckBox.Name = "simulationCheckBox";
+            this.simulationCheckBox.TabIndex = 0;
+            this.simulationCheckBox.Text = "Simulation";
+            //
+            // addressLabel
+            //
+            this.addressLabel.AutoSize = true;
+            this.addressLabel.Location = new System.Drawing.Point(110, 7);
+            this.addressLabel.Name = "addressLabel";
+            this.addressLabel.TabIndex = 1;
+            this.addressLabel.Text = "Address:";
+            //
+            // addressTextBox
+            //
+            this.addressTextBox.Location = new System.Drawing.Point(170, 4);
+            this.addressTextBox.Name = "addressTextBox";
+            this.addressTextBox.Size = new System.Drawing.Size(60, 23);
+            this.addressTextBox.TabIndex = 2;
             //
             // fileToolStripMenuItem
             //
@@ -125,24 +160,6 @@ namespace WindowsApplication1
             this.variablesToolStripMenuItem.Text = "&Variables";
             this.variablesToolStripMenuItem.Click += new System.EventHandler(this.variablesToolStripMenuItem_Click);
             //
-            // simulationToolStripMenuItem
-            //
-            this.simulationToolStripMenuItem.Checked = true;
-            this.simulationToolStripMenuItem.CheckOnClick = true;
-            this.simulationToolStripMenuItem.CheckState = System.Windows.Forms.CheckState.Checked;
-            this.simulationToolStripMenuItem.Name = "simulationToolStripMenuItem";
-            this.simulationToolStripMenuItem.Text = "Si&mulation";
-            //
-            // addressToolStripLabel
-            //
-            this.addressToolStripLabel.Name = "addressToolStripLabel";
-            this.addressToolStripLabel.Text = "Address:";
-            //
-            // addressToolStripTextBox
-            //
-            this.addressToolStripTextBox.Name = "addressToolStripTextBox";
-            this.addressToolStripTextBox.Size = new System.Drawing.Size(60, 23);
-            //
             // gridScript
             //
             this.gridScript.AllowUserToAddRows = false;
@@ -162,10 +179,10 @@ namespace WindowsApplication1
             this.gridScript.Columns[7].ReadOnly = true;
             this.gridScript.Columns[7].Width = 70;
             this.gridScript.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.gridScript.Location = new System.Drawing.Point(0, 27);
+            this.gridScript.Location = new System.Drawing.Point(0, 54);
             this.gridScript.Name = "gridScript";
             this.gridScript.RowHeadersVisible = false;
-            this.gridScript.Size = new System.Drawing.Size(784, 512);
+            this.gridScript.Size = new System.Drawing.Size(784, 485);
             this.gridScript.TabIndex = 1;
             //
             // statusStrip1
@@ -191,6 +208,7 @@ namespace WindowsApplication1
             //
             this.ClientSize = new System.Drawing.Size(784, 561);
             this.Controls.Add(this.gridScript);
+            this.Controls.Add(this.runPanel);
             this.Controls.Add(this.statusStrip1);
             this.Controls.Add(this.menuStrip1);
             this.MainMenuStrip = this.menuStrip1;
@@ -200,6 +218,8 @@ namespace WindowsApplication1
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.Form1_FormClosed);
             this.menuStrip1.ResumeLayout(false);
             this.menuStrip1.PerformLayout();
+            this.runPanel.ResumeLayout(false);
+            this.runPanel.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.gridScript)).EndInit();
             this.statusStrip1.ResumeLayout(false);
             this.statusStrip1.PerformLayout();
@@ -219,9 +239,10 @@ namespace WindowsApplication1
         internal System.Windows.Forms.ToolStripMenuItem runToolStripMenuItem;
         internal System.Windows.Forms.ToolStripMenuItem stopToolStripMenuItem;
         internal System.Windows.Forms.ToolStripMenuItem variablesToolStripMenuItem;
-        internal System.Windows.Forms.ToolStripMenuItem simulationToolStripMenuItem;
-        private System.Windows.Forms.ToolStripLabel addressToolStripLabel;
-        internal System.Windows.Forms.ToolStripTextBox addressToolStripTextBox;
+        private System.Windows.Forms.Panel runPanel;
+        internal System.Windows.Forms.CheckBox simulationCheckBox;
+        private System.Windows.Forms.Label addressLabel;
+        internal System.Windows.Forms.TextBox addressTextBox;
         public SourceGrid.Grid gridScript;
         private System.Windows.Forms.StatusStrip statusStrip1;
         internal System.Windows.Forms.ToolStripStatusLabel linesToolStripStatusLabel;

@@ -233,11 +233,11 @@ namespace WindowsApplication1
 
         private void runToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            bool simulation = simulationToolStripMenuItem.Checked;
+            bool simulation = simulationCheckBox.Checked;
             CScriptRuntime.addressType addr = new CScriptRuntime.addressType();
             int addrVal;
             addr.addrType = CScriptRuntime.addressModeType.E_NO_ADDR_MODE;
-            if (!simulation && int.TryParse(addressToolStripTextBox.Text, out addrVal))
+            if (!simulation && int.TryParse(addressTextBox.Text, out addrVal))
             {
                 addr.addrType = CScriptRuntime.addressModeType.E_ADDRESS_MODE;
                 addr.addrVal = addrVal;
