@@ -96,6 +96,12 @@ public class ScriptEditTests
             Assert.Equal("BRK", form.gridScript[2, 0].ToString());
             Ui.DoubleClick(form, 2, 0);
             Assert.Equal("", form.gridScript[2, 0].ToString());
+
+            // The caption row is no line.
+            Ui.DoubleClick(form, 0, 0);
+            Ui.DoubleClick(form, 0, 1);
+            Assert.Equal("Status", form.gridScript[0, 0].ToString());
+            Assert.Equal(1, form.scriptRt.actualLine);
         }
     }
 

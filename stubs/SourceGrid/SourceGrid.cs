@@ -73,7 +73,8 @@ namespace SourceGrid
     /// <summary>
     /// A grid addressed as [row, column]. A user's edit that changes a cell's value calls each
     /// controller's OnValueChanged, a double-click each one's OnDoubleClick; both run after the
-    /// edit or click has ended, so a controller may insert and remove rows.
+    /// edit or click has ended, so a controller may insert and remove rows. Frozen rows are
+    /// headers and call no controller.
     /// </summary>
     public class Grid : DataGridView
     {
@@ -91,7 +92,7 @@ namespace SourceGrid
             };
             CellDoubleClick += (sender, e) =>
             {
-                if (e.RowIndex >= 0 && e.ColumnIndex >= 0)
+                if (e.RowIndex >= 0 && e.ColumnIndex >= 0 && !Rows[e.RowIndex].Frozen)
                     callControllers(e, (controller, context) => controller.OnDoubleClick(context, EventArgs.Empty));
             };
             CellFormatting += (sender, e) =>
