@@ -77,13 +77,12 @@ namespace WindowsApplication1
                     insertRow(gridScript.RowsCount, cmdUtilities.getStringsFromLine(line, ';'));
             }
             updateLineNumbers();
-            scriptRt.updateScript();
+            updateScriptAndXableForRun();
             scriptRt.setVars(scriptRt.createVarsFromScript());
             scriptRt.clearChangeList();
             setScriptName(fileName);
             if (gridScript.RowsCount > 1)
                 scriptRt.actualLine = scriptRt.gridLineNoToLineNo(1);
-            updateScriptAndXableForRun();
             updatescriptLinesToolStrip();
         }
 
