@@ -46,6 +46,22 @@ public class InsertDeleteTests
     }
 
     [Fact]
+    public void FirstInsertedLineIsTheExecutionLineAndRunsOnce()
+    {
+        using (Form1 form = Ui.Start())
+        {
+            Ui.Click(form.insertLineToolStripMenuItem);
+            Ui.Edit(form, 1, 3, "$I = $I + 1");
+            form.simulationCheckBox.Checked = false;
+            Ui.Click(form.runToolStripMenuItem);
+            Assert.Equal(new[] { "0x1" }, Ui.Column(form, 6));
+            Assert.Equal(new[] { "pass" }, Ui.Column(form, 7));
+            Ui.Click(form.runToolStripMenuItem);
+            Assert.Equal(new[] { "0x2" }, Ui.Column(form, 6));
+        }
+    }
+
+    [Fact]
     public void DeleteLineRemovesItWithItsResultRows()
     {
         using (Form1 form = Ui.Start(Script))

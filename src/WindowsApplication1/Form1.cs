@@ -211,6 +211,8 @@ namespace WindowsApplication1
                 lineNo = scriptRt.gridLineNoToLineNo(row);
             }
             insertScriptLine(";;;;;", row, lineNo);
+            if (gridScript.RowsCount == 2) // the grid had no line: start from this one, as loadScript does
+                setToActualExecutionLine(1);
             afterLinesChanged();
         }
 
