@@ -35,6 +35,10 @@ public class RuleTests
     [InlineData("0xFF & 0X0f | 1 << 4", "31")]
     [InlineData("1.25E-3 * 1000", "1.25")]
     [InlineData("-7 % 3", "-1")]
+    [InlineData("--3", "3")]
+    [InlineData("0x80000000 / -1", "-2147483648")]
+    [InlineData("0x80000000 % -1", "0")]
+    [InlineData("1.0E20 * 1", "1E+20")]
     public void FormulaComputesWithPrecedenceAndTypes(string text, string expected)
     {
         CVariableData.VariableDataStruct result;
@@ -52,6 +56,7 @@ public class RuleTests
     [InlineData("5 % 0", -5)]
     [InlineData("2 +", -6)]
     [InlineData("2 3", -8)]
+    [InlineData("2 ~3", -8)]
     [InlineData("2(3)", -8)]
     [InlineData("== 2", -8)]
     [InlineData("TRUE + 1", -8)]
@@ -60,6 +65,27 @@ public class RuleTests
     {
         CVariableData.VariableDataStruct result;
         Assert.Equal(expected, Formula(text, out result));
+    }
+
+    [Fact]
+    public void FormulaGivesTheErrorPosition()
+    {
+        CVariableData vars = NewVars();
+        CVariableData.VariableDataStruct result = new CVariableData.VariableDataStruct();
+        int errPos = -1;
+        Assert.Equal(-8, new CFormula().doFormula("2 3", ref result, ref errPos, ref vars));
+        Assert.Equal(2, errPos);
+    }
+
+    [Fact]
+    public void FormulaReadsAndWritesNumbersAlikeInEveryCulture()
+    {
+        Ui.InCulture("de-DE", () =>
+        {
+            CVariableData.VariableDataStruct result;
+            Assert.Equal(0, Formula("1.5 + 1", out result));
+            Assert.Equal("2.5", CVariableData.toShortString(result));
+        });
     }
 
     [Fact]
@@ -74,13 +100,15 @@ public class RuleTests
 
         CVariableData vars = NewVars();
         vars.add(new CVariableData.VariableDataStruct { name = "$B", varType = CVariableData.varTypeEnumeratType.E_BOOL_TYPE });
+        vars.add(new CVariableData.VariableDataStruct { name = "$2.1", varType = CVariableData.varTypeEnumeratType.E_BOOL_TYPE });
         Assert.Equal(-1, vars.add(new CVariableData.VariableDataStruct { name = "$B" }));
         var expected = new Dictionary<string, CVariableData.varTypeEnumeratType>
         {
             { "1.5", CVariableData.varTypeEnumeratType.E_DOUBLE_TYPE },
-            { "1e5", CVariableData.varTypeEnumeratType.E_INT_TYPE },
+            { "1e5", CVariableData.varTypeEnumeratType.E_DOUBLE_TYPE },
             { "TRUE", CVariableData.varTypeEnumeratType.E_BOOL_TYPE },
             { "$B", CVariableData.varTypeEnumeratType.E_BOOL_TYPE },
+            { "$2.1", CVariableData.varTypeEnumeratType.E_BOOL_TYPE },
             { "1 2", CVariableData.varTypeEnumeratType.E_INVALID_TYPE },
         };
         foreach (var pair in expected)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -91,5 +92,22 @@ static class Ui
             timer.Dispose();
         }
         return texts;
+    }
+
+    /// <summary>
+    /// Runs the action with the named culture as the current one.
+    /// </summary>
+    public static void InCulture(string name, Action action)
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo(name);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }

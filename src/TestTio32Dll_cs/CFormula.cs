@@ -189,6 +189,7 @@ namespace TestTio32Dll_cs
             Int32 ret = 0;
 
             ret = translate(pattern, ref vars);
+            errPos = this.errPos;
             if (ret != 0) return ret;
 
             ret = solveAll();
@@ -367,9 +368,9 @@ namespace TestTio32Dll_cs
                                 }
 
                                 // Binary operators need an argument or ")" on their left. The
-                                // unary NEG, NOT and CPL are let through regardless.
-                                if (((lastToken.opIntern == "ARG") || (lastToken.opIntern == "BRR")) || (searched.opIntern == "NEG") ||
-                                        (searched.opIntern == "NOT") || (searched.opIntern == "CPL"))	// NEG meens special minus sign
+                                // unary NEG, NOT and CPL need none there, so "2 ~3" gives -8.
+                                if (((lastToken.opIntern == "ARG") || (lastToken.opIntern == "BRR")) != ((searched.opIntern == "NEG") ||
+                                        (searched.opIntern == "NOT") || (searched.opIntern == "CPL")))	// NEG meens special minus sign
                                 {
                                     handleOp(ref searched);   // process operator
                                     lastToken = searched;
@@ -496,7 +497,7 @@ namespace TestTio32Dll_cs
                             double tmpdbl;
 
                             found = double.TryParse(tmps, System.Globalization.NumberStyles.AllowDecimalPoint |
-                                                          System.Globalization.NumberStyles.AllowExponent, null, out tmpdbl);
+                                                          System.Globalization.NumberStyles.AllowExponent, System.Globalization.CultureInfo.InvariantCulture, out tmpdbl);
                             if (found)
                             {
                                 newVarData.varType = CVariableData.varTypeEnumeratType.E_DOUBLE_TYPE;
@@ -642,7 +643,8 @@ namespace TestTio32Dll_cs
             // Precedence step: every waiting operator whose range is not lower than the new one
             // goes to the output first. Equal ranges are therefore evaluated left to right.
             // Example "8-3-2": the first MI is output before the second is stored, giving (8-3)-2
-            // = 3 rather than 8-(3-2) = 7.
+            // = 3 rather than 8-(3-2) = 7. A unary operator waits for its operand, so it moves
+            // nothing of its own range: "--3" gives -(-3).
             ToperatorStruct opTransit = new ToperatorStruct();
 
             while (opTmpStack.Count > 0)
@@ -650,7 +652,7 @@ namespace TestTio32Dll_cs
                 opTransit = opTmpStack.Pop();
                 // The stop at "(" is made by name. BRL has range 15 in the table and would
                 // otherwise be moved out as the strongest operator.
-                if ((opTransit.range < opNew.range) || (opTransit.opIntern == "BRL"))              // stop at operators with a lower range or at a left bracket
+                if ((opTransit.range < opNew.range) || (opTransit.opIntern == "BRL") || (opNew.reqArgs == 1))              // stop at operators with a lower range or at a left bracket
                 {
                     // The operator that stopped the search goes back below the new one, so the new
                     // operator is popped first.
@@ -907,10 +909,11 @@ namespace TestTio32Dll_cs
                         if (arg2.varType == CVariableData.varTypeEnumeratType.E_INT_TYPE)          // if second arg = int
                         {
                             // Integer division truncates toward zero: 7/2 = 3 and -7/2 = -3.
+                            // Int32.MinValue / -1 wraps to Int32.MinValue, as -Int32.MinValue does.
                             if (arg2.ival != 0)
                             {
                                 ret_arg.varType = CVariableData.varTypeEnumeratType.E_INT_TYPE;
-                                ret_arg.ival = arg1.ival / arg2.ival;
+                                ret_arg.ival = (Int32)((Int64)arg1.ival / arg2.ival);
                             }
                             else
                             {
@@ -990,7 +993,7 @@ namespace TestTio32Dll_cs
                         if (arg2.ival != 0)
                         {
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INT_TYPE;
-                            ret_arg.ival = arg1.ival % arg2.ival;
+                            ret_arg.ival = (Int32)((Int64)arg1.ival % arg2.ival);
                         }
                         else
                         {
@@ -1475,7 +1478,7 @@ namespace TestTio32Dll_cs
                     {
                         if (arg2.varType == CVariableData.varTypeEnumeratType.E_INT_TYPE)          // if second arg = int
                         {
-                            if (arg2.ival >= 0 && arg2.ival < 65)
+                            if (arg2.ival >= 0 && arg2.ival < 32)
                             {
                                 ret_arg.varType = CVariableData.varTypeEnumeratType.E_INT_TYPE;
                                 ret_arg.ival = arg1.ival << arg2.ival;
@@ -1505,7 +1508,7 @@ namespace TestTio32Dll_cs
                     {
                         if (arg2.varType == CVariableData.varTypeEnumeratType.E_INT_TYPE)          // if second arg = int
                         {
-                            if (arg2.ival >= 0 && arg2.ival < 65)
+                            if (arg2.ival >= 0 && arg2.ival < 32)
                             {
                                 ret_arg.varType = CVariableData.varTypeEnumeratType.E_INT_TYPE;
                                 // On Int32, >> keeps the sign bit: -8 >> 1 = -4 and 16 >> 2 = 4.

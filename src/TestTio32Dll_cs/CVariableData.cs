@@ -151,10 +151,10 @@ namespace TestTio32Dll_cs
                     s += v.ival;
                     break;
                 case varTypeEnumeratType.E_DOUBLE_TYPE:
-                    s += v.dval;
+                    s += v.dval.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     // A whole double such as 3 prints as "3". Appending ".0" gives "3.0", which
-                    // doFindVarType reads back as a double, not an integer.
-                    if (!s.Contains("."))
+                    // doFindVarType reads back as a double, not an integer. "1E+20" is one already.
+                    if (!s.Contains(".") && !s.Contains("E"))
                     {
                         s += ".0";
                     }
@@ -232,15 +232,14 @@ namespace TestTio32Dll_cs
             // "1 2" is two and falls through.
             MatchCollection aMatches = Regex.Matches(srem, @"[-+]?[0-9]*\.?[0-9]+([eE][-+]?[0-9]+)?");
 
-            // Numbers are tested before variable names, so "$1" holds one number and is typed
-            // here.
-            if (aMatches.Count == 1)
+            // Numbers are tested before variable names. A text with "$" is a name, even when it
+            // holds one number, as "$1.1" does.
+            if ((aMatches.Count == 1) && (srem.IndexOf('$') == -1))
             {
                 // its a number
-                if (srem.IndexOf(".") != -1)
+                if ((srem.IndexOf(".") != -1) || aMatches[0].Groups[1].Success)
                 {
-                    // Any "." decides the type: "1.5" is a double, while "1e5" has none and counts
-                    // as an integer.
+                    // Any "." or exponent decides the type: "1.5" and "1e5" are doubles.
                     v.varType = varTypeEnumeratType.E_DOUBLE_TYPE;
                 }
                 else
