@@ -16,13 +16,15 @@ public class RunTests
         return form;
     }
 
-    [Fact]
-    public void RunSimulatedWritesResultsAndOverallFail()
+    [Theory]
+    [InlineData("en-US")]
+    [InlineData("de-DE")]
+    public void RunSimulatedWritesResultsAndOverallFail(string culture)
     {
         using (Form1 form = Ui.Start("1;;READ_ADS1 1;;;", "1.1;; Result =;1;5;", "1.2;; Result =;;20000;",
                                      "2;;READDOUBLEFROMEEPROM 10;;;", "2.1;; Result =;;;"))
         {
-            Ui.Click(form.runToolStripMenuItem);
+            Ui.InCulture(culture, () => Ui.Click(form.runToolStripMenuItem));
             Assert.Equal(new[] { "", "4.9999", "0x5555", "", "-0.9990" }, Ui.Column(form, 6));
             Assert.Equal(new[] { "pass", "pass", "FAIL", "pass", "pass" }, Ui.Column(form, 7));
             Assert.Equal("FAIL", form.resultToolStripStatusLabel.Text);
@@ -79,14 +81,41 @@ public class RunTests
     }
 
     [Theory]
-    [InlineData("END")]
-    [InlineData("STOP")]
-    public void EndAndStopEndTheRun(string command)
+    [InlineData("END", "")]
+    [InlineData("STOP", "")]
+    [InlineData("END", "1")]
+    public void EndAndStopEndTheRun(string command, string address)
     {
         using (Form1 form = Ui.Start("1;;# a;;;", "2;;" + command + ";;;", "3;;# c;;;"))
         {
+            form.simulationCheckBox.Checked = (address == "");
+            form.addressTextBox.Text = address;
             Ui.Click(form.runToolStripMenuItem);
             Assert.Equal(new[] { "pass", "pass", "" }, Ui.Column(form, 7));
+        }
+    }
+
+    [Fact]
+    public void RunEndsWhenTheLastLineHasNoNumber()
+    {
+        using (Form1 form = Ui.Start("1;;# a;;;", "2;;# b;;;"))
+        {
+            form.gridScript[2, 1].Value = "";
+            Ui.Click(form.runToolStripMenuItem);
+            Assert.Equal(new[] { "pass", "" }, Ui.Column(form, 7));
+        }
+    }
+
+    [Fact]
+    public void ParameterErrorsFailTheLine()
+    {
+        using (Form1 form = Ui.Start("1;;WRITE_DAC_A 9 1;;;", "2;;SETCURRVOLTMODE 7;;;", "3;;WRITEDOUBLETOEEPROM 20 5;;;",
+                                     "4;;READ_ADS1 9;;;", "4.1;; Result =;;;", "4.2;; Result =;;;"))
+        {
+            Ui.Click(form.runToolStripMenuItem);
+            Assert.Equal(new[] { "", "", "", "", "", "" }, Ui.Column(form, 6));
+            Assert.Equal(new[] { "CMD?", "CMD?", "CMD?", "CMD?", "", "" }, Ui.Column(form, 7));
+            Assert.Equal("FAIL", form.resultToolStripStatusLabel.Text);
         }
     }
 
@@ -97,7 +126,7 @@ public class RunTests
         {
             Ui.Click(form.runToolStripMenuItem);
             Assert.Equal(new[] { "0xE", "3.5", "", "" }, Ui.Column(form, 6));
-            Assert.Equal(new[] { "pass", "pass", "CMD?", "CMD?" }, Ui.Column(form, 7));
+            Assert.Equal(new[] { "pass", "pass", "CMD?", "pass" }, Ui.Column(form, 7));
 
             string[] shown = Ui.Click(form.variablesToolStripMenuItem).Single().Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
             Assert.Contains("$A ................. [I] = 14", shown);
@@ -123,11 +152,12 @@ public class RunTests
     [Fact]
     public void LimitsTakeNumbersHexAndBooleans()
     {
-        using (Form1 form = Board("", "1;;$T = 1 < 2;TRUE;;", "2;;$F = 1 < 2;FALSE;;", "3;;$H = 0x10;;0xF;", "4;;$G = 0x10;0x10;16.0;"))
+        using (Form1 form = Board("", "1;;$T = 1 < 2;TRUE;;", "2;;$F = 1 < 2;FALSE;;", "3;;$H = 0x10;;0xF;", "4;;$G = 0x10;0x10;16.0;",
+                                  "5;;$N = 1 < 2;1;;"))
         {
             Ui.Click(form.runToolStripMenuItem);
-            Assert.Equal(new[] { "True", "True", "0x10", "0x10" }, Ui.Column(form, 6));
-            Assert.Equal(new[] { "pass", "FAIL", "FAIL", "pass" }, Ui.Column(form, 7));
+            Assert.Equal(new[] { "True", "True", "0x10", "0x10", "True" }, Ui.Column(form, 6));
+            Assert.Equal(new[] { "pass", "FAIL", "FAIL", "pass", "FAIL" }, Ui.Column(form, 7));
         }
     }
 }

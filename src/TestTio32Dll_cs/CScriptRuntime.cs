@@ -748,12 +748,12 @@ namespace TestTio32Dll_cs
             }
 
 	        // Normale TIO Zeilen verarbeiten
-            if(isSimulation==false)
+            if((isSimulation==false) && (Array.IndexOf(KEYWORDS, firstcmdword) == -1))
             {
                     string formulaVarName="";
-                    // In hardware mode, an equation is evaluated locally. Every other line,
-                    // including the high-level commands above, is also sent as text to
-                    // tio32_RunMnemoAdr, whose rval and dlen replace those set in the switch.
+                    // In hardware mode, an equation is evaluated locally. Every other line that
+                    // is no keyword handled in the switch above is sent as text to
+                    // tio32_RunMnemoAdr, which sets rval and dlen.
                     if(isEquation(script.lines[gridLine].command,ref formulaVarName))
                     {
                         rval=calculateEquation(gridLine,script.lines[gridLine].command,ref res);
@@ -812,8 +812,8 @@ namespace TestTio32Dll_cs
             log.LogStr(5,"procLine break: actExecLine="+actExecLine.ToString()+" scriptLinesCount="+scriptLinesCount.ToString()+" rval = "+rval.ToString());
 
             // Each step goes through the actualLine setter, so the row colours are repainted on
-            // every decrement.
-            while(actExecLine>scriptLinesCount)
+            // every decrement. They stop at 1, since the setter turns -1 back into 1.
+            while((actExecLine>scriptLinesCount) && (actExecLine>1))
             {   // Das wird bei der NEW Server OFFLINE Funktion benoetigt.
                 actualLine-=1;
             }
@@ -850,7 +850,7 @@ namespace TestTio32Dll_cs
                 }
             }
             if (rval == 0)
-                res.AppendFormat("{0:F4} {1:D}", dval,adcVal);
+                res.AppendFormat(CultureInfo.InvariantCulture, "{0:F4} {1:D}", dval,adcVal);
         }
 
         /// <summary>
@@ -864,6 +864,7 @@ namespace TestTio32Dll_cs
 
             if (parToI16val(parList[1], ref par1, 1, 2) != 0)
             {
+                rval = -1;
                 resStr = ERR_PAR1;
             }
 
@@ -933,11 +934,13 @@ namespace TestTio32Dll_cs
                     resStr = setResStr(rval, resStr);
                 }
             }
+            else
+                rval = -1;
             // The value and the raw count are separated by a space.
             // showResultsInGridAndSetImplVariable places each on its own row below.
             if (rval == 0)
             {
-                res.AppendFormat("{0:F4} {1:D}", dval,adcVal);
+                res.AppendFormat(CultureInfo.InvariantCulture, "{0:F4} {1:D}", dval,adcVal);
             }
 
         }
@@ -998,6 +1001,7 @@ namespace TestTio32Dll_cs
 
             if (parToDval(parList[1], ref par1, -10.0, 10.0) != 0)
             {
+                rval = -1;
                 resStr = ERR_PAR1;
             }
             if (parToI16val(parList[2], ref par2, 0, 8192) != 0)
@@ -1073,7 +1077,7 @@ namespace TestTio32Dll_cs
                 }
 
                 if (rval == 0)
-                    res.AppendFormat("{0:F4}", par1);
+                    res.AppendFormat(CultureInfo.InvariantCulture, "{0:F4}", par1);
 	        }
 
 
@@ -1154,6 +1158,8 @@ namespace TestTio32Dll_cs
                     resStr = setResStr(rval, resStr);
                 }
             }
+            else
+                rval = -1;
 
         }
 
@@ -1291,7 +1297,7 @@ namespace TestTio32Dll_cs
                         {
                             try
                             {
-                                double dval = Convert.ToDouble(vstr);
+                                double dval = Convert.ToDouble(vstr, CultureInfo.InvariantCulture);
 
                                 if (v.name != null)
                                 {
@@ -1316,11 +1322,12 @@ namespace TestTio32Dll_cs
                         // Wert vergleichen
                         string checkStr = myGrid[gridLine, 4].Value.ToString();
                         // For boolean results, the low-limit column holds the expected True/False.
-                        // A mismatch fails the line, and an empty cell skips the check.
+                        // A mismatch or another limit fails the line, and an empty cell skips the
+                        // check.
                         if (checkStr != "")
                         {
-                            bool compVal = Convert.ToBoolean(checkStr);
-                            if (compVal != boolVal)
+                            bool compVal;
+                            if (!bool.TryParse(checkStr, out compVal) || compVal != boolVal)
                                 passfailStr = FAIL_STRING;
                         }
                     }
@@ -1342,7 +1349,7 @@ namespace TestTio32Dll_cs
                                 log.LogStr(5, "procLine check Lo: v=" + resd.ToString() + " : ll=" + valForComparison.ToString());
 
                                 // An empty limit is not checked. If the value or a limit does not
-                                // parse, the exception is only logged and the line keeps "pass".
+                                // parse, the exception is logged and the line fails.
                                 if (resd < valForComparison)
                                     passfailStr = FAIL_STRING;
                             }
@@ -1361,6 +1368,7 @@ namespace TestTio32Dll_cs
                         catch (Exception ex)
                         {
                             log.LogStr(5, "procLine Exception[" + ex.ToString() + "]");
+                            passfailStr = FAIL_STRING;
                         }
                     }
 
@@ -1467,7 +1475,7 @@ namespace TestTio32Dll_cs
                     rval = getVarNumVal(ref dval, ref v);
                 }
                 else {
-                    dval = Convert.ToDouble(p);
+                    dval = Convert.ToDouble(p, CultureInfo.InvariantCulture);
                     if (dval < p_3 || dval > p_4)
                     {
                         rval = -1;
@@ -1592,7 +1600,7 @@ namespace TestTio32Dll_cs
             }
             else
             {
-                val = Convert.ToDouble(s);
+                val = Convert.ToDouble(s, CultureInfo.InvariantCulture);
             }
             return val;
         }
