@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using static Tio32API;
 
 namespace TestTio32Dll_cs
 {
@@ -8,10 +9,11 @@ namespace TestTio32Dll_cs
     /// Turns a formula into a postfix list and then evaluates it. Operators and ARG placeholders go
     /// into opStack, and the values they stand for go into varStack. Evaluation runs on argStack.
     /// Example "2+3*4": the output is ARG ARG ARG TMS PL with the values 2, 3, 4, which gives 3*4 =
-    /// 12 and then 2+12 = 14. Error codes: -1 for an unreadable token, an unparsable number or an
-    /// extra ")"; -4 for unbalanced brackets; -5 for division or modulus by zero; -6 for too few
-    /// operands; -8 for an operator in the wrong place or wrong operand types. All working state
-    /// lives in fields, and clear() resets it at the start of every translate.
+    /// 12 and then 2+12 = 14. Error codes: FAIL_VAL (-1) for an unreadable token, an unparsable
+    /// number or an extra ")"; ERR_BRACE_MATCH (-4) for unbalanced brackets; ERR_DIV_BY_ZERO (-5)
+    /// for division or modulus by zero; ERR_TOO_LESS_ARGS (-6) for too few operands; ERR_INVAL_ARG
+    /// (-8) for an operator in the wrong place or wrong operand types. All working state lives in
+    /// fields, and clear() resets it at the start of every translate.
     /// </summary>
     public class CFormula
     {
@@ -260,7 +262,7 @@ namespace TestTio32Dll_cs
                                     if (!(((lastToken.opIntern == "BRR") || (lastToken.opIntern == "ARG"))))
                                     {
                                         errPos = i;                      // create error position
-                                        ret = -8;      // ERR_8 is used anyway
+                                        ret = ERR_INVAL_ARG;      // ERR_8 is used anyway
 
                                         break;
                                     }
@@ -323,7 +325,7 @@ namespace TestTio32Dll_cs
                                         else
                                         {
                                             errPos = i - 1;                      // create error position
-                                            ret = -8;      // ERR_8 is used anyway
+                                            ret = ERR_INVAL_ARG;      // ERR_8 is used anyway
                                         }
                                         break;
                                     }
@@ -354,13 +356,13 @@ namespace TestTio32Dll_cs
                                             if (bracketopen < 0)
                                             {
                                                 errPos = i - 1;                                             // create error position
-                                                ret = -1;
+                                                ret = FAIL_VAL;
                                             }
                                         }
                                         else
                                         {
                                             errPos = i - 1;      // create error position
-                                            ret = -8;
+                                            ret = ERR_INVAL_ARG;
                                         }
 
                                         break;
@@ -378,7 +380,7 @@ namespace TestTio32Dll_cs
                                 else
                                 {
                                     errPos = i - 1;        // create error position
-                                    ret = -8;
+                                    ret = ERR_INVAL_ARG;
                                 }
 
                                 break;
@@ -396,7 +398,7 @@ namespace TestTio32Dll_cs
                     if (lastToken.opIntern == "ARG")
                     {
                         errPos = i;                // create error position
-                        ret = -8;                  // ERR_8 is used anyway
+                        ret = ERR_INVAL_ARG;                  // ERR_8 is used anyway
                         break;
                     }
 
@@ -473,7 +475,7 @@ namespace TestTio32Dll_cs
                                     else
                                     {
                                         errPos = i;                      // create error position
-                                        ret = -1;/*IERR_HEX*/
+                                        ret = FAIL_VAL;/*IERR_HEX*/
                                         break;
                                     }
                                 } // if (m.Groups[0].Index == 0)
@@ -511,7 +513,7 @@ namespace TestTio32Dll_cs
                             else
                             {
                                 errPos = i;                      // create error position
-                                ret = -1;
+                                ret = FAIL_VAL;
                                 break;
                             }
                         } // if (m.Group[0].Index == 0)
@@ -541,7 +543,7 @@ namespace TestTio32Dll_cs
                             else
                             {
                                 errPos = i;                      // create error position
-                                ret = -1;/*IERR_HEX*/
+                                ret = FAIL_VAL;/*IERR_HEX*/
                                 break;
                             }
                         } // if (m.Group[0].Index == 0)
@@ -570,7 +572,7 @@ namespace TestTio32Dll_cs
                             else
                             {
                                 errPos = i;                      // create error position
-                                ret = -1;/*IERR_HEX*/
+                                ret = FAIL_VAL;/*IERR_HEX*/
                                 break;
                             }
                         }
@@ -579,7 +581,7 @@ namespace TestTio32Dll_cs
                             // A TRUE or FALSE later in the string does not help: the current
                             // position holds nothing readable.
                             errPos = i;                      // create error position
-                            ret = -1;
+                            ret = FAIL_VAL;
                             break;
                         }
                     }
@@ -588,7 +590,7 @@ namespace TestTio32Dll_cs
                         // Anything that is no operator, variable or literal ends here, for example
                         // a single "=" or a lowercase "true".
                         errPos = i;                      // create error position
-                        ret = -1;/*IERR_HEX*/
+                        ret = FAIL_VAL;/*IERR_HEX*/
                         break;
                     }
                     if (found) continue;
@@ -629,7 +631,7 @@ namespace TestTio32Dll_cs
             // Catches "(" without a matching ")", as in "(1+2".
             if (bracketopen != 0)       // test if minus amount of brackets exists
             {
-                ret = -4;/*IERR_BRACKETS*/
+                ret = ERR_BRACE_MATCH;/*IERR_BRACKETS*/
             }
 
             return ret;
@@ -712,7 +714,7 @@ namespace TestTio32Dll_cs
             // Too few values have been computed for this operator.
             if (op.reqArgs > argStack.Count)
             {
-                return -6;
+                return ERR_TOO_LESS_ARGS;
             }
 
             switch (op.reqArgs)     // get required arguments
@@ -741,7 +743,7 @@ namespace TestTio32Dll_cs
                     {
                         // There are more ARG tokens than values.
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;  // error, make it invalid value
-                        ret = -6;                           // ERR_VARPASS
+                        ret = ERR_TOO_LESS_ARGS;                           // ERR_VARPASS
                     }
                     break;
 
@@ -760,7 +762,7 @@ namespace TestTio32Dll_cs
                             break;
                         default:                                      // no valid variable
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                             break;
                     }
                     break;
@@ -784,7 +786,7 @@ namespace TestTio32Dll_cs
                         else
                         {                                // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else if (arg1.varType == CVariableData.varTypeEnumeratType.E_DOUBLE_TYPE)     // if first arg = double
@@ -802,13 +804,13 @@ namespace TestTio32Dll_cs
                         else
                         {                                // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else
                     {                                     // error missmatch first and second arg
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                        ret = -8;
+                        ret = ERR_INVAL_ARG;
                     }
                     break;
 
@@ -829,7 +831,7 @@ namespace TestTio32Dll_cs
                         else
                         {                                // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else if (arg1.varType == CVariableData.varTypeEnumeratType.E_DOUBLE_TYPE)     // if first arg = double
@@ -847,13 +849,13 @@ namespace TestTio32Dll_cs
                         else
                         {                                // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else
                     {                                 // error missmatch first and second arg
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                        ret = -8;
+                        ret = ERR_INVAL_ARG;
                     }
                     break;
 
@@ -874,7 +876,7 @@ namespace TestTio32Dll_cs
                         else
                         {                                // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else if (arg1.varType == CVariableData.varTypeEnumeratType.E_DOUBLE_TYPE)     // if first arg = double
@@ -892,13 +894,13 @@ namespace TestTio32Dll_cs
                         else
                         {                                // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else
                     {                                 // error missmatch first and second arg
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                        ret = -8;
+                        ret = ERR_INVAL_ARG;
                     }
                     break;
 
@@ -918,7 +920,7 @@ namespace TestTio32Dll_cs
                             else
                             {
                                 ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                                ret = -5;
+                                ret = ERR_DIV_BY_ZERO;
                             }
                         }
                         else if (arg2.varType == CVariableData.varTypeEnumeratType.E_DOUBLE_TYPE)     // if second arg = double
@@ -933,13 +935,13 @@ namespace TestTio32Dll_cs
                             else
                             {
                                 ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                                ret = -5;
+                                ret = ERR_DIV_BY_ZERO;
                             }
                         }
                         else
                         {                                // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else if (arg1.varType == CVariableData.varTypeEnumeratType.E_DOUBLE_TYPE)     // if first arg = double
@@ -954,7 +956,7 @@ namespace TestTio32Dll_cs
                             else
                             {
                                 ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                                ret = -5;
+                                ret = ERR_DIV_BY_ZERO;
                             }
                         }
                         else if (arg2.varType == CVariableData.varTypeEnumeratType.E_INT_TYPE)   // if second arg = int
@@ -967,19 +969,19 @@ namespace TestTio32Dll_cs
                             else
                             {
                                 ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                                ret = -5;
+                                ret = ERR_DIV_BY_ZERO;
                             }
                         }
                         else
                         {                                // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else
                     {                                 // error missmatch first and second arg
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                        ret = -8;
+                        ret = ERR_INVAL_ARG;
                     }
                     break;
 
@@ -998,13 +1000,13 @@ namespace TestTio32Dll_cs
                         else
                         {
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -5;
+                            ret = ERR_DIV_BY_ZERO;
                         }
                     }
                     else
                     {                                 // error missmatch first and second arg
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                        ret = -8;
+                        ret = ERR_INVAL_ARG;
                     }
                     break;
 
@@ -1019,7 +1021,7 @@ namespace TestTio32Dll_cs
                     else
                     {
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                        ret = -8;
+                        ret = ERR_INVAL_ARG;
                     }
                     break;
 
@@ -1034,7 +1036,7 @@ namespace TestTio32Dll_cs
                     else
                     {
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                        ret = -8;
+                        ret = ERR_INVAL_ARG;
                     }
                     break;
 
@@ -1052,7 +1054,7 @@ namespace TestTio32Dll_cs
                         else
                         {                                 // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else if (arg1.varType == CVariableData.varTypeEnumeratType.E_INT_TYPE)              // if first arg = int
@@ -1070,7 +1072,7 @@ namespace TestTio32Dll_cs
                         else
                         {                                // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else if (arg1.varType == CVariableData.varTypeEnumeratType.E_DOUBLE_TYPE)     // if first arg = double
@@ -1088,13 +1090,13 @@ namespace TestTio32Dll_cs
                         else
                         {                                // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else
                     {                                 // error missmatch first and second arg
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                        ret = -8;
+                        ret = ERR_INVAL_ARG;
                     }
                     break;
 
@@ -1110,7 +1112,7 @@ namespace TestTio32Dll_cs
                         else
                         {                                 // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else if (arg1.varType == CVariableData.varTypeEnumeratType.E_INT_TYPE)              // if first arg = int
@@ -1128,7 +1130,7 @@ namespace TestTio32Dll_cs
                         else
                         {                                // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else if (arg1.varType == CVariableData.varTypeEnumeratType.E_DOUBLE_TYPE)     // if first arg = double
@@ -1146,13 +1148,13 @@ namespace TestTio32Dll_cs
                         else
                         {                                // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else
                     {                                 // error missmatch first and second arg
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                        ret = -8;
+                        ret = ERR_INVAL_ARG;
                     }
                     break;
 
@@ -1174,7 +1176,7 @@ namespace TestTio32Dll_cs
                         else
                         {                                // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else if (arg1.varType == CVariableData.varTypeEnumeratType.E_DOUBLE_TYPE)     // if first arg = double
@@ -1192,13 +1194,13 @@ namespace TestTio32Dll_cs
                         else
                         {                                // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else
                     {                                 // error missmatch first and second arg
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                        ret = -8;
+                        ret = ERR_INVAL_ARG;
                     }
                     break;
 
@@ -1219,7 +1221,7 @@ namespace TestTio32Dll_cs
                         else
                         {                                // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else if (arg1.varType == CVariableData.varTypeEnumeratType.E_DOUBLE_TYPE)     // if first arg = double
@@ -1237,13 +1239,13 @@ namespace TestTio32Dll_cs
                         else
                         {                                // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else
                     {                                 // error missmatch first and second arg
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                        ret = -8;
+                        ret = ERR_INVAL_ARG;
                     }
                     break;
 
@@ -1264,7 +1266,7 @@ namespace TestTio32Dll_cs
                         else
                         {                                // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else if (arg1.varType == CVariableData.varTypeEnumeratType.E_DOUBLE_TYPE)     // if first arg = double
@@ -1282,13 +1284,13 @@ namespace TestTio32Dll_cs
                         else
                         {                                // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else
                     {                                 // error missmatch first and second arg
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                        ret = -8;
+                        ret = ERR_INVAL_ARG;
                     }
                     break;
 
@@ -1309,7 +1311,7 @@ namespace TestTio32Dll_cs
                         else
                         {                                // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else if (arg1.varType == CVariableData.varTypeEnumeratType.E_DOUBLE_TYPE)     // if first arg = double
@@ -1327,13 +1329,13 @@ namespace TestTio32Dll_cs
                         else
                         {                                // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else
                     {                                 // error missmatch first and second arg
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                        ret = -8;
+                        ret = ERR_INVAL_ARG;
                     }
                     break;
 
@@ -1352,7 +1354,7 @@ namespace TestTio32Dll_cs
                         else
                         {                                 // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else if (arg1.varType == CVariableData.varTypeEnumeratType.E_INT_TYPE &&   // if first arg = int
@@ -1364,7 +1366,7 @@ namespace TestTio32Dll_cs
                     else
                     {                                 // error missmatch first and second arg
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                        ret = -8;
+                        ret = ERR_INVAL_ARG;
                     }
                     break;
 
@@ -1381,7 +1383,7 @@ namespace TestTio32Dll_cs
                         else
                         {                                 // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else if (arg1.varType == CVariableData.varTypeEnumeratType.E_INT_TYPE &&   // if first arg = int
@@ -1393,7 +1395,7 @@ namespace TestTio32Dll_cs
                     else
                     {                                 // error missmatch first and second arg
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                        ret = -8;
+                        ret = ERR_INVAL_ARG;
                     }
                     break;
 
@@ -1410,7 +1412,7 @@ namespace TestTio32Dll_cs
                         else
                         {                                 // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else if (arg1.varType == CVariableData.varTypeEnumeratType.E_INT_TYPE &&   // if first arg = int
@@ -1422,7 +1424,7 @@ namespace TestTio32Dll_cs
                     else
                     {                                 // error missmatch first and second arg
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                        ret = -8;
+                        ret = ERR_INVAL_ARG;
                     }
                     break;
 
@@ -1439,13 +1441,13 @@ namespace TestTio32Dll_cs
                         else
                         {                                 // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else
                     {                                 // error missmatch first and second arg
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                        ret = -8;
+                        ret = ERR_INVAL_ARG;
                     }
                     break;
 
@@ -1461,13 +1463,13 @@ namespace TestTio32Dll_cs
                         else
                         {                                                                           // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else
                     {                                 // error missmatch first and second arg
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                        ret = -8;
+                        ret = ERR_INVAL_ARG;
                     }
                     break;
 
@@ -1486,19 +1488,19 @@ namespace TestTio32Dll_cs
                             else
                             {                                 // shift count out of range
                                 ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                                ret = -8;
+                                ret = ERR_INVAL_ARG;
                             }
                         }
                         else
                         {                                 // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else
                     {                                 // error missmatch first and second arg
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                        ret = -8;
+                        ret = ERR_INVAL_ARG;
                     }
                     break;
 
@@ -1517,19 +1519,19 @@ namespace TestTio32Dll_cs
                             else
                             {                                 // shift count out of range
                                 ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                                ret = -8;
+                                ret = ERR_INVAL_ARG;
                             }
                         }
                         else
                         {                                 // error missmatch first and second arg
                             ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                            ret = -8;
+                            ret = ERR_INVAL_ARG;
                         }
                     }
                     else
                     {                                 // error missmatch first and second arg
                         ret_arg.varType = CVariableData.varTypeEnumeratType.E_INVALID_TYPE;
-                        ret = -8;
+                        ret = ERR_INVAL_ARG;
                     }
                     break;
 
@@ -1539,11 +1541,11 @@ namespace TestTio32Dll_cs
                 case "BRL":       // bracket left
                 case "BRR":       // bracket right
                 case "NEW":       // new
-                    ret = -1;
+                    ret = FAIL_VAL;
                     break;
 
                 default:
-                    ret = -1;
+                    ret = FAIL_VAL;
                     break;
             } // switch (op.opIntern)
 
