@@ -122,8 +122,8 @@ namespace TestTio32Dll_cs
         /// Passed only as pointers to tio32_RunMnemoAdr, so the native side gets no length for
         /// them.
         /// </summary>
-        private byte[]         txBuf = new byte[32];
-        private byte[]         rxBuf = new byte[32];
+        private byte[]         txBuf = new byte[Tio32API.TIO32_TXRX_BUF_LEN];
+        private byte[]         rxBuf = new byte[Tio32API.TIO32_TXRX_BUF_LEN];
 
         private string         scriptName = "";
 
@@ -286,7 +286,7 @@ namespace TestTio32Dll_cs
         }
 
         /// <summary>
-        /// Columns: 2 comment, 3 command, 4 low limit, 5 high limit. Other columns return -80 and
+        /// Columns: 2 comment, 3 command, 4 low limit, 5 high limit. Other columns return ERR_SCRIPT_WRONG_COL and
         /// leave the line unchanged.
         /// </summary>
         public int updateScriptItem(int row, int col, string val,ref string errStringVal)
@@ -322,7 +322,7 @@ namespace TestTio32Dll_cs
 
             default:
                 errStringVal = "Wrong column edited";
-                rval =  -80;
+                rval =  Tio32API.ERR_SCRIPT_WRONG_COL;
                 break;
             }
 
@@ -788,7 +788,7 @@ namespace TestTio32Dll_cs
                         {
                             // With no address, dlen 0 makes showResultsInGridAndSetImplVariable
                             // skip the result values.
-                            rval=10;dlen=0;
+                            rval=Tio32API.INFO_NO_ADDR;dlen=0;
                             log.LogStr(5,"procLine NO_ADDR type["+addr.addrType+"]");
                         }
 
@@ -999,12 +999,12 @@ namespace TestTio32Dll_cs
 
             resStr = "";
 
-            if (parToDval(parList[1], ref par1, -10.0, 10.0) != 0)
+            if (parToDval(parList[1], ref par1, Tio32API.MIN_EEPROM_NUMBER_VAL, Tio32API.MAX_EEPROM_NUMBER_VAL) != 0)
             {
                 rval = -1;
                 resStr = ERR_PAR1;
             }
-            if (parToI16val(parList[2], ref par2, 0, 8192) != 0)
+            if (parToI16val(parList[2], ref par2, 0, Tio32API.C_USBDAQ_MemSize) != 0)
             {
                 rval = -1;
                 resStr = ERR_PAR2;
@@ -1054,7 +1054,7 @@ namespace TestTio32Dll_cs
 
             resStr="";
 
-            if(parToI16val(parList[1],ref par2,0,8192)!=0)
+            if(parToI16val(parList[1],ref par2,0,Tio32API.C_USBDAQ_MemSize)!=0)
             {
                 rval=-1;
                 resStr=ERR_PAR2;

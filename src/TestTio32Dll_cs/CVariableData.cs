@@ -41,7 +41,7 @@ namespace TestTio32Dll_cs
 
 
         private CLog log = null;
-        int loglvl = 1;
+        int loglvl = Tio32API.LOGLEVL_ALL;
 
 
         /// <summary>
