@@ -697,37 +697,37 @@ namespace TestTio32Dll_cs
                    break;
 
                 case CMD_WRITE_DAC_A:
-                    hlWriteDac((short)1,line,ref addr,isSimulation,ref rval,parList,ref passfailStr);
+                    hlWriteDac(1,line,ref addr,isSimulation,ref rval,parList,ref passfailStr);
                 break;
 
                 case CMD_WRITE_DAC_B:
-                    hlWriteDac((short)2, line,ref addr, isSimulation, ref rval,parList,ref passfailStr);
+                    hlWriteDac(2, line,ref addr, isSimulation, ref rval,parList,ref passfailStr);
                 break;
 
                 case CMD_WRITE_DAC_C:
-                    hlWriteDac((short)3, line,ref addr, isSimulation, ref rval,parList,ref passfailStr);
+                    hlWriteDac(3, line,ref addr, isSimulation, ref rval,parList,ref passfailStr);
                 break;
 
                 case CMD_WRITE_DAC_D:
-                    hlWriteDac((short)4, line,ref addr, isSimulation, ref rval,parList,ref passfailStr);
+                    hlWriteDac(4, line,ref addr, isSimulation, ref rval,parList,ref passfailStr);
                 break;
 
                 case CMD_ADS_MUX1:
-                    hlWriteMux((int)1, line, ref addr, isSimulation, ref rval, parList, ref passfailStr);
+                    hlWriteMux(1, line, ref addr, isSimulation, ref rval, parList, ref passfailStr);
                 break;
 
                 case CMD_ADS_MUX2:
-                    hlWriteMux((int)2, line, ref addr, isSimulation, ref rval, parList, ref passfailStr);
+                    hlWriteMux(2, line, ref addr, isSimulation, ref rval, parList, ref passfailStr);
                 break;
 
                 case CMD_READDOUBLEFROMEEPROM:
                     hlReadEepDbl( line,ref addr, isSimulation, ref rval, parList, ref passfailStr,ref res);
-                    dlen = Convert.ToInt32(res.Length);
+                    dlen = res.Length;
                 break;
 
                 case CMD_WRITEDOUBLETOEEPROM:
                     hlWriteEepDbl(line,ref addr, isSimulation, ref rval, parList, ref passfailStr,ref res);
-                    dlen = Convert.ToInt32(res.Length);
+                    dlen = res.Length;
                 break;
 
                 case CMD_READ_ADS1:
@@ -1402,7 +1402,7 @@ namespace TestTio32Dll_cs
             {
                 if (CVariableData.validUserVarname(p))
                 {
-                    CVariableData.VariableDataStruct v = (CVariableData.VariableDataStruct)vars.get(p);
+                    CVariableData.VariableDataStruct v = vars.get(p);
                     rval = getVarNumVal(ref intVal, ref v);
                 }
                 else {
@@ -1447,7 +1447,7 @@ namespace TestTio32Dll_cs
             int rval = 0;
             if (v.varType == CVariableData.varTypeEnumeratType.E_INT_TYPE)
             {
-                dval = ((double)v.ival);
+                dval = v.ival;
             }
             else if (v.varType == CVariableData.varTypeEnumeratType.E_DOUBLE_TYPE)
             {
@@ -1943,8 +1943,8 @@ namespace TestTio32Dll_cs
             List<string> vlist = new List<string>();
             foreach (KeyValuePair<string, CVariableData.VariableDataStruct> pair in changeList)
             {
-                string vstring = CVariableData.toString((CVariableData.VariableDataStruct)pair.Value);
-                CVariableData.VariableDataStruct v = (CVariableData.VariableDataStruct)pair.Value;
+                string vstring = CVariableData.toString(pair.Value);
+                CVariableData.VariableDataStruct v = pair.Value;
                 vstring += " new=[" + v.new_name + "] old=[" + v.old_name + "]";
                 vlist.Add(vstring);
             }
@@ -2169,7 +2169,7 @@ namespace TestTio32Dll_cs
 
                     // Entweder kommt sie von unten schon geschoben, dann geben wir sie nach oben weiter
                     // oder es ist eine neue und muss kreiert werden
-                    string varname = toImpvarname((string)lineNoStr);
+                    string varname = toImpvarname(lineNoStr);
                     CVariableData.VariableDataStruct v = getVar(varname);
                     if (v.name != null)
                     {// Die Variable wurde schon eingefürt (von DOWN-Schritt oben kommend
