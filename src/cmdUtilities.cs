@@ -75,8 +75,7 @@ public class cmdUtilities
 
     public static String getFirstWordFromLine(String line)
     {
-        List<String> lineList = new List<string>();
-        lineList = getStringsFromLine(line, ' ');
+        List<String> lineList = getStringsFromLine(line, ' ');
 
         String tmpWord = "";
         // The list always holds at least five entries, so this check always passes. For a comment
@@ -124,8 +123,7 @@ public class cmdUtilities
 
     public static int getTokens(String propsLine, ref List<TCmdTokenStruct> tokenList)
     {
-        List<String> tokenStringList = new List<string>();
-        tokenStringList = getStringsFromLine(propsLine, ';');
+        List<String> tokenStringList = getStringsFromLine(propsLine, ';');
 
         for (int i = 0; i < tokenStringList.Count; i++)
         {

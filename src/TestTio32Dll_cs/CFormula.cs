@@ -250,8 +250,7 @@ namespace TestTio32Dll_cs
                         {
                             if (opTable[tmpi].opLen == 2)
                             {
-                                string checkofsets = opTable[tmpi].opSearch;
-                                offset = spattern.IndexOf(checkofsets);
+                                offset = spattern.IndexOf(opTable[tmpi].opSearch);
                                 if (offset == 0)
                                 {
                                     found = true;
@@ -285,8 +284,7 @@ namespace TestTio32Dll_cs
                     {
                         if (opTable[tmpi].opLen < 2)
                         {
-                            string checkofsets = opTable[tmpi].opSearch;
-                            offset = spattern.IndexOf(checkofsets);
+                            offset = spattern.IndexOf(opTable[tmpi].opSearch);
                             if (offset == 0)
                             {
                                 found = true;
@@ -604,9 +602,7 @@ namespace TestTio32Dll_cs
             // below then makes translate fail, so it never reaches solve.
             while (opTmpStack.Count > 0)
             {
-                ToperatorStruct opTransfer;
-                opTransfer = opTmpStack.Pop();
-                opStack.Push(opTransfer);
+                opStack.Push(opTmpStack.Pop());
             }
 
             // opStack was filled with Push, so the first token emitted sits at the bottom.
@@ -677,14 +673,11 @@ namespace TestTio32Dll_cs
         public Int32 solveAll()
         {
             Int32 ret = 0;
-            ToperatorStruct op = new ToperatorStruct();
-
             // Stops at the first error. The remaining tokens stay in opStack until the next
             // clear().
             while ((opStack.Count > 0) && (ret == 0))
             {
-                op = opStack.Pop();
-                ret = solve(op);
+                ret = solve(opStack.Pop());
             }
 
             // Exactly one value must remain. An empty formula passes translate, solves nothing and

@@ -363,10 +363,9 @@ namespace TestTio32Dll_cs
 
                     script.lines.Add(line);
 
-                    string csvLine = mkCsvLine(m,false);
                     // Ends up as the number of the last row. A sub row such as "12.1" counts as
                     // 12, and an unparsable number gives -1.
-                    lineNo = getLineNoFromLineString(csvLine);
+                    lineNo = getLineNoFromLineString(mkCsvLine(m,false));
                 }
 
                 rval = 0;
@@ -663,10 +662,9 @@ namespace TestTio32Dll_cs
             int rval = 0;
             int gridLine = lineNoToGridLineNo(line);
             string firstcmdword = cmdUtilities.getFirstWordFromLine(script.lines[gridLine].command);
-            List<string> parList=new List<string>();
 
             // Kommando verarbeiten (PLUS NACHRICHT VERARBEITEN)
-            parList = cmdUtilities.getStringsFromLine(script.lines[gridLine].command, ' ');
+            List<string> parList = cmdUtilities.getStringsFromLine(script.lines[gridLine].command, ' ');
 
 
             // Auf Kommando prüfen
@@ -1509,10 +1507,7 @@ namespace TestTio32Dll_cs
                     // The prefix makes showResultsInGridAndSetImplVariable write the value onto
                     // the equation's own row. Nothing else goes into res for an equation line, so
                     // the prefix is always at the start.
-                    string calcResStr = FORMULA_SIGN + CVariableData.toShortString(newVar);
-
-
-                    resultStr.AppendFormat("{0}", calcResStr);
+                    resultStr.AppendFormat("{0}", FORMULA_SIGN + CVariableData.toShortString(newVar));
                 }
 
             return rval;
@@ -1595,8 +1590,7 @@ namespace TestTio32Dll_cs
             if (i > -1)
             {
                 s = s.Remove(i, 2);
-                int ival = int.Parse(s, System.Globalization.NumberStyles.HexNumber);
-                val = ival;
+                val = int.Parse(s, System.Globalization.NumberStyles.HexNumber);
             }
             else
             {
@@ -1612,8 +1606,7 @@ namespace TestTio32Dll_cs
             if (i > -1)
             {
                 s = s.Remove(i, 2);
-                int ival = int.Parse(s, System.Globalization.NumberStyles.HexNumber);
-                val = ival;
+                val = int.Parse(s, System.Globalization.NumberStyles.HexNumber);
             }
             else
             {
@@ -1652,8 +1645,7 @@ namespace TestTio32Dll_cs
         public bool isSysCmd(string cmd)
         {
             bool ergebnis = false;
-            List<string> parList = new List<string>();
-            parList = cmdUtilities.getStringsFromLine(cmd, ' ');
+            List<string> parList = cmdUtilities.getStringsFromLine(cmd, ' ');
 
             // The keyword match is case-sensitive and uses only the first word.
             int index = Array.IndexOf(KEYWORDS, parList[0]);
@@ -1685,7 +1677,6 @@ namespace TestTio32Dll_cs
                 if (match.Success == true)
                 {
                     string varNameLocal = match.Groups["var"].ToString();
-                    string formula      = match.Groups["formula"].ToString();
 
                     varName=varNameLocal;
 
@@ -1972,8 +1963,7 @@ namespace TestTio32Dll_cs
         internal IEnumerable<KeyValuePair<string, CVariableData.VariableDataStruct>> nvarsGetCopy()
         {
             // Callers get a snapshot, so they can change vars and changeList while iterating.
-            SortedDictionary<string, CVariableData.VariableDataStruct> mvars = new SortedDictionary<string, CVariableData.VariableDataStruct>(nvars);
-            return mvars;
+            return new SortedDictionary<string, CVariableData.VariableDataStruct>(nvars);
         }
 
         internal void setVars(SortedDictionary<string, CVariableData.VariableDataStruct> mvars)
@@ -2140,8 +2130,7 @@ namespace TestTio32Dll_cs
                     }
                     else
                     {
-                        Exception e = new Exception("Wrong increment");
-                        throw e;
+                        throw new Exception("Wrong increment");
                     }
  
                     vars.add(v);

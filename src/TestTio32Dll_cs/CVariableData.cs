@@ -65,7 +65,6 @@ namespace TestTio32Dll_cs
             MatchCollection aMatches = Regex.Matches(s, "\\$\\p{L}");
             if (aMatches.Count == 1)
             {
-                string ss = aMatches[0].ToString();
                 b = true;
             }
             return b;
@@ -79,7 +78,6 @@ namespace TestTio32Dll_cs
             MatchCollection aMatches = Regex.Matches(s, "\\$\\p{N}");
             if (aMatches.Count == 1)
             {
-                string ss = aMatches[0].ToString();
                 b = true;
             }
             return b;
@@ -254,9 +252,8 @@ namespace TestTio32Dll_cs
             else if (_vars.ContainsKey(srem))
             {
                 // its another variable
-                VariableDataStruct vi = get(srem);
                 // This takes the referenced variable's type, not its value.
-                v.varType = vi.varType;
+                v.varType = get(srem).varType;
             }
             else
             {
@@ -279,8 +276,7 @@ namespace TestTio32Dll_cs
         {
             // Struct values are copied into a new dictionary, so callers can iterate it while the
             // table is cleared and replaced.
-            SortedDictionary<string, VariableDataStruct> tempCopy = new SortedDictionary<string, VariableDataStruct>(this._vars);
-            return tempCopy;
+            return new SortedDictionary<string, VariableDataStruct>(this._vars);
         }
 
 

@@ -22,7 +22,6 @@ namespace WindowsApplication1
 
         if (sender.Value != null)
             {
-            string val = sender.Value.ToString();
             Form1 parentForm = sender.Grid.FindForm() as Form1;
             switch (col)
             {

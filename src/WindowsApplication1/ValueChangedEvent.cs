@@ -47,10 +47,8 @@ namespace WindowsApplication1
             // it is.
             if (val != sender.Value.ToString())
             {
-                CellContext cxt = new CellContext();
-                cxt = sender;
-                cxt.Value = val;
-                base.OnValueChanged(cxt, e);
+                sender.Value = val;
+                base.OnValueChanged(sender, e);
             }
 
             Form1 parentForm = sender.Grid.FindForm() as Form1;
@@ -109,9 +107,7 @@ namespace WindowsApplication1
         private void checkLimitForNumber(string val)
         {
             bool goodNumber = true; ;
-            string valTrimmed;
-            valTrimmed = val.Trim();
-            if (valTrimmed == "") return; // empty string is ok
+            if (val.Trim() == "") return; // empty string is ok
 
             try
             {
@@ -171,9 +167,7 @@ namespace WindowsApplication1
         {
             bool goodNumber = true; ;
             bool goodBool = true;
-            string valTrimmed;
-            valTrimmed = val.Trim();
-            if (valTrimmed == "") return; // empty string is ok
+            if (val.Trim() == "") return; // empty string is ok
 
             try
             {
