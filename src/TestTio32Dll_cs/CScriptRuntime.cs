@@ -1393,19 +1393,19 @@ namespace TestTio32Dll_cs
         /// A variable name bypasses the range check. A double variable is cut towards zero, so 7.9
         /// gives 7. Unparsable text or an out-of-range number gives -1.
         /// </summary>
-        private int parToI16val(string p, ref int intVal, int p_3, int p_4)
+        private int parToI16val(string parStr, ref int intVal, int minVal, int maxVal)
         {
             int rval = 0;
             try
             {
-                if (CVariableData.validUserVarname(p))
+                if (CVariableData.validUserVarname(parStr))
                 {
-                    CVariableData.VariableDataStruct v = vars.get(p);
+                    CVariableData.VariableDataStruct v = vars.get(parStr);
                     rval = getVarNumVal(ref intVal, ref v);
                 }
                 else {
-                    intVal = Convert.ToInt32(p);
-                    if (intVal < p_3 || intVal > p_4)
+                    intVal = Convert.ToInt32(parStr);
+                    if (intVal < minVal || intVal > maxVal)
                     {
                         rval = -1;
                     }
@@ -1459,22 +1459,22 @@ namespace TestTio32Dll_cs
         }
 
         /// <summary>
-        /// As parToI16val: a variable's value is not checked against p_3..p_4. Plain numbers must
-        /// lie inside that range, ends included.
+        /// As parToI16val: a variable's value is not checked against minVal..maxVal. Plain numbers
+        /// must lie inside that range, ends included.
         /// </summary>
-        private int parToDval(string p, ref double dval, double p_3, double p_4)
+        private int parToDval(string parStr, ref double dval, double minVal, double maxVal)
         {
             int rval = 0;
             try
             {
-                if (CVariableData.validUserVarname(p))
+                if (CVariableData.validUserVarname(parStr))
                 {
-                    CVariableData.VariableDataStruct v = vars.get(p);
+                    CVariableData.VariableDataStruct v = vars.get(parStr);
                     rval = getVarNumVal(ref dval, ref v);
                 }
                 else {
-                    dval = Convert.ToDouble(p, CultureInfo.InvariantCulture);
-                    if (dval < p_3 || dval > p_4)
+                    dval = Convert.ToDouble(parStr, CultureInfo.InvariantCulture);
+                    if (dval < minVal || dval > maxVal)
                     {
                         rval = -1;
                     }
@@ -1492,7 +1492,7 @@ namespace TestTio32Dll_cs
         /// "CALXXX" is a placeholder that showResultsInGridAndSetImplVariable overwrites with the
         /// status.
         /// </summary>
-        private int calculateEquation(int gridLine, string p, ref StringBuilder resultStr)
+        private int calculateEquation(int gridLine, string equation, ref StringBuilder resultStr)
         {
             int rval = 0;
             myGrid[gridLine, 7].Value = "CALXXX";
@@ -1500,7 +1500,7 @@ namespace TestTio32Dll_cs
             // Process formula and return in newVar what happened
 
            
-                rval = doCalcEqu(p, ref newVar);
+                rval = doCalcEqu(equation, ref newVar);
                 if (rval == (int)Tio32API.status.OK)
                 {
 
@@ -1518,16 +1518,16 @@ namespace TestTio32Dll_cs
         /// name; lower-case names do not match. If the formula fails, the variable is still stored,
         /// marked invalid. A line without '=' gives -1.
         /// </summary>
-        private int doCalcEqu(string p,ref CVariableData.VariableDataStruct v)
+        private int doCalcEqu(string equation,ref CVariableData.VariableDataStruct v)
         {
             int rval = -1;
             int readPos = INVALID_LINE_NO;
             CVariableData.VariableDataStruct newVar=new CVariableData.VariableDataStruct();
-            if(p.Contains("="))
+            if(equation.Contains("="))
             {
                 // is equation /Formula
                 Regex   regLeft  = new Regex(  @"(?<var>\$[_A-Z]+[_A-Z0-9]*|\$[0-9]+\.[0-9]+)\s*=\s*(?<formula>.+)");
-                Match   match   = regLeft.Match(p);
+                Match   match   = regLeft.Match(equation);
                 if(match.Success==true)
                 {
                     string   varName  = match.Groups["var"].ToString();
@@ -1735,10 +1735,10 @@ namespace TestTio32Dll_cs
 
             // script.lines must already mirror the grid (updateScript), since row i is indexed
             // directly.
-            bool code_b = (index < 0);
+            bool setBreak = (index < 0);
 
             scriptLineStructType line = script.lines[i];
-            if (code_b == true) {
+            if (setBreak == true) {
                 line.lineStat = lineStates.E_LS_BREAK;
                 s_sf = s_sf + BREAK_SIGN;
             } else {
@@ -1900,9 +1900,9 @@ namespace TestTio32Dll_cs
             vars.deleteAll();
         }
 
-        internal void deleteVar(string p)
+        internal void deleteVar(string name)
         {
-            vars.del(p);
+            vars.del(name);
         }
 
         internal void clearChangeList()
@@ -1975,7 +1975,7 @@ namespace TestTio32Dll_cs
         /*------------------------------------------------------------------*/
         /*								    */
         /*------------------------------------------------------------------*/
-        internal void updateVarsAfterDelLine(int p, string cmd)
+        internal void updateVarsAfterDelLine(int lineNo, string cmd)
         {
             string varname = "";
 
@@ -2003,14 +2003,14 @@ namespace TestTio32Dll_cs
             // Update vars bla.x-Var in unterzeilen
             
 	        // Exit Function if last line deleted
-	        if(p < (myGrid.Rows.Count-1)) {
+	        if(lineNo < (myGrid.Rows.Count-1)) {
 
 
                 // 1) Zuerst alle positiv-Sub-Vars löschen ( die in allen Fällen kommen )
                 nvarsClear();
 
-                // Drops the sub variables of the deleted line. Example: p = 5 removes "$5.1" and
-                // "$5.2".
+                // Drops the sub variables of the deleted line. Example: lineNo = 5 removes "$5.1"
+                // and "$5.2".
                 foreach (KeyValuePair<string, CVariableData.VariableDataStruct> pair in vars.getCopy())
                 {
                     CVariableData.VariableDataStruct v = pair.Value;
@@ -2021,7 +2021,7 @@ namespace TestTio32Dll_cs
                     {
                         string iStr = parList[0].Trim();
                         iStr = iStr.Remove(0, 1);
-                        if (iStr == p.ToString())
+                        if (iStr == lineNo.ToString())
                         {
                             vars.del(v.name);
                         }
@@ -2030,7 +2030,7 @@ namespace TestTio32Dll_cs
                 }
 
                 // Save bla.x vars in new vars after del (Because they must be shifted into previous)
-                for (int i = p; i < myGrid.Rows.Count; ++i)
+                for (int i = lineNo; i < myGrid.Rows.Count; ++i)
                 {
                     int prevLine = -1;
                     string iStr = "";
@@ -2074,18 +2074,18 @@ namespace TestTio32Dll_cs
         /*------------------------------------------------------------------*/
         /*								    */
         /*------------------------------------------------------------------*/
-        internal void updateVarsAfterInsLine(int p)
+        internal void updateVarsAfterInsLine(int row)
         {
             // Nothing is renumbered when the line was added at the end.
-            if (p < (myGrid.Rows.Count-1))
+            if (row < (myGrid.Rows.Count-1))
             {
                 // 1) Verschiebe alle bisher eingefügten Vars von unten nach oben beginnend
-                int p1 = p;
+                int startRow = row;
                 // Starts one row earlier, so sub rows just above the insertion point are collected
                 // too.
-                if (p1 > 1)
-                    --p1;
-                checkImplVarsToNvars(p1);
+                if (startRow > 1)
+                    --startRow;
+                checkImplVarsToNvars(startRow);
 
                 // +1 records old_name one lower than the current name. Example: "$8.1" gets
                 // old_name "$7.1".
@@ -2144,13 +2144,13 @@ namespace TestTio32Dll_cs
         }
 
         /// <summary>
-        /// Collects every "N.x" row from p down into nvars. An existing variable is removed from
-        /// vars first; a missing one is created with only its name set.
+        /// Collects every "N.x" row from startRow down into nvars. An existing variable is removed
+        /// from vars first; a missing one is created with only its name set.
         /// </summary>
-        private void checkImplVarsToNvars(int p)
+        private void checkImplVarsToNvars(int startRow)
         {
             nvarsClear();
-            for (int line = p; line < myGrid.Rows.Count; ++line)
+            for (int line = startRow; line < myGrid.Rows.Count; ++line)
             {
                 string lineNoStr = myGrid[line, 1].Value.ToString();
                 if (lineNoStr.IndexOf(".") != -1)

@@ -224,18 +224,18 @@ namespace TestTio32Dll_cs
         }
 
 
-        internal void doFindVarType(ref VariableDataStruct v, string srem)
+        internal void doFindVarType(ref VariableDataStruct v, string text)
         {
             // There must be exactly one number, matched anywhere in the string: "12" is one, while
             // "1 2" is two and falls through.
-            MatchCollection aMatches = Regex.Matches(srem, @"[-+]?[0-9]*\.?[0-9]+([eE][-+]?[0-9]+)?");
+            MatchCollection aMatches = Regex.Matches(text, @"[-+]?[0-9]*\.?[0-9]+([eE][-+]?[0-9]+)?");
 
             // Numbers are tested before variable names. A text with "$" is a name, even when it
             // holds one number, as "$1.1" does.
-            if ((aMatches.Count == 1) && (srem.IndexOf('$') == -1))
+            if ((aMatches.Count == 1) && (text.IndexOf('$') == -1))
             {
                 // its a number
-                if ((srem.IndexOf(".") != -1) || aMatches[0].Groups[1].Success)
+                if ((text.IndexOf(".") != -1) || aMatches[0].Groups[1].Success)
                 {
                     // Any "." or exponent decides the type: "1.5" and "1e5" are doubles.
                     v.varType = varTypeEnumeratType.E_DOUBLE_TYPE;
@@ -245,15 +245,15 @@ namespace TestTio32Dll_cs
                     v.varType = varTypeEnumeratType.E_INT_TYPE;
                 }
             }
-            else if ((srem == FALSE_STR) || (srem == TRUE_STR))
+            else if ((text == FALSE_STR) || (text == TRUE_STR))
             {
                 v.varType = varTypeEnumeratType.E_BOOL_TYPE;
             }
-            else if (_vars.ContainsKey(srem))
+            else if (_vars.ContainsKey(text))
             {
                 // its another variable
                 // This takes the referenced variable's type, not its value.
-                v.varType = get(srem).varType;
+                v.varType = get(text).varType;
             }
             else
             {
@@ -280,9 +280,9 @@ namespace TestTio32Dll_cs
         }
 
 
-        internal bool isContained(string p)
+        internal bool isContained(string name)
         {
-            return _vars.ContainsKey(p);
+            return _vars.ContainsKey(name);
         }
     }
 }
