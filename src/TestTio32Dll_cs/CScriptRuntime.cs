@@ -286,8 +286,8 @@ namespace TestTio32Dll_cs
         }
 
         /// <summary>
-        /// Columns: 2 comment, 3 command, 4 low limit, 5 high limit. Other columns return ERR_SCRIPT_WRONG_COL and
-        /// leave the line unchanged.
+        /// Columns: 2 comment, 3 command, 4 low limit, 5 high limit. Other columns return
+        /// ERR_SCRIPT_WRONG_COL and leave the line unchanged.
         /// </summary>
         public int updateScriptItem(int row, int col, string val,ref string errStringVal)
         {
